@@ -113,9 +113,11 @@ namespace System.Data.OleDb
             // Rows are found by their key alone: SQLite compares stored dates and fractions
             // differently from the values read, so comparing all columns would miss the row.
             new SqliteCommandBuilder(adapter.Sqlite) { ConflictOption = ConflictOption.OverwriteChanges };
-            // Runs after the builder has set the values: Jet stores Yes as -1.
+            // Runs after the builder has set the values: Jet stores Yes as -1. A changed row whose
+            // values are all the same as before gets no command.
             adapter.Sqlite.RowUpdating += (sender, e) =>
             {
+                if (e.Command == null) return;
                 foreach (SqliteParameter parameter in e.Command.Parameters)
                 {
                     if (parameter.Value is bool ja) parameter.Value = ja ? -1 : 0;
