@@ -113,8 +113,9 @@ namespace WM_SportQuantum
         internal void Export()
         {
             var zugriff = new ZugriffDB(txtWettkampf.Text);
-            string schuetzen = Path.Combine(txtExportpfad.Text, zugriff.WettkampfKennzeichen() + "_shooters.json");
-            string wettkampf = Path.Combine(txtExportpfad.Text, zugriff.WettkampfKennzeichen() + "_competition.json");
+            string kennzeichen = Path.Combine(txtExportpfad.Text, zugriff.WettkampfKennzeichen());
+            string schuetzen = kennzeichen + "_shooters.json";
+            string wettkampf = kennzeichen + "_competition.json";
             File.WriteAllText(schuetzen, JsonConvert.SerializeObject(zugriff.ShooterExportData()));
             File.WriteAllText(wettkampf, zugriff.WriteJsonFromDataSet(zugriff.WettkampfExport()));
             Meldung("Export: " + schuetzen);

@@ -15,9 +15,8 @@ namespace WM_SportQuantum.Tests
         public void ExportUndImport_AufDemBeispielwettkampf()
         {
             string import = Path.Combine(umgebung.Ordner, "Import"), export = Path.Combine(umgebung.Ordner, "Export"), backup = Path.Combine(import, "Backup");
-            string angenommen = Path.Combine(import, "lane1_T100.json"), abgelehnt = Path.Combine(import, "lane2_T200.json");
-            ImportTests.Schreiben(import, "lane1_T100.json", ImportTests.Ergebnis("LG 20 Schuss", ImportTests.Treffer((9.5, "20.0"))));
-            ImportTests.Schreiben(import, "lane2_T200.json", ImportTests.Ergebnis("Unbekannt", ImportTests.Treffer((9.5, "20.0"))));
+            string angenommen = ImportTests.Schreiben(import, "lane1_T100.json", ImportTests.Ergebnis("LG 20 Schuss", ImportTests.Treffer((9.5, "20.0"))));
+            string abgelehnt = ImportTests.Schreiben(import, "lane2_T200.json", ImportTests.Ergebnis("Unbekannt", ImportTests.Treffer((9.5, "20.0"))));
 
             using (var fenster = new Hauptfenster())
             {
