@@ -122,7 +122,15 @@ namespace WM_SportQuantum
             Meldung("Export: " + wettkampf);
             if (chkOpenExportPfad.Checked)
             {
-                Process.Start(txtExportpfad.Text);
+                // Mono's shell-execute can't open a folder: there xdg-open opens it.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    Process.Start("xdg-open", "\"" + txtExportpfad.Text + "\"");
+                }
+                else
+                {
+                    Process.Start(txtExportpfad.Text);
+                }
             }
         }
 
