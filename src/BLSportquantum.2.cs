@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.OleDb;
+using System.Globalization;
 using System.Text.Json;
 using WM_SportQuantum.Model;
 using WM_SportQuantum.DAL;
@@ -121,18 +122,17 @@ namespace WM_SportQuantum
         }
 
         /// <summary>
-        /// An empty start number gives an empty filter, which selects all rows, so the first
-        /// shooter in the table is returned. With no match, a detached new row whose ID is DBNull
-        /// is returned, and callers test for that.
+        /// An empty start number gives an empty filter and finds no shooter. With no match, a
+        /// detached new row whose ID is DBNull is returned, and callers test for that.
         /// </summary>
         private DataRow GetWMShotSchuetze(string startnummer, DataTable dtSchuetzen)
         {
             string strFilter = "";
             if (!String.IsNullOrEmpty(startnummer))
-                strFilter = "Startnummer = '" + startnummer + "'";
+                strFilter = "Startnummer = '" + startnummer.Replace("'", "''") + "'";
           
             List<DataRow> schuetze = dtSchuetzen.Select(strFilter).ToList();
-            if (schuetze.Count > 0)
+            if (strFilter != "" && schuetze.Count > 0)
             {
                 return schuetze[0];
             }          
@@ -339,7 +339,7 @@ namespace WM_SportQuantum
                             {
                                 hitCounter++;                             
                                 serie.Datum = hit.datetime;
-                                var tmpWaffen = dtWaffen.Select("KZ = '" + result.weapon + "'").ToList();
+                                var tmpWaffen = dtWaffen.Select("KZ = '" + result.weapon?.Replace("'", "''") + "'").ToList();
                                 if (tmpWaffen.Count > 0)
                                 {
                                     serie.WTyp = tmpWaffen[0]["KZ"].ToString();
@@ -382,13 +382,14 @@ namespace WM_SportQuantum
                                     Ergebnis += decWert;
                                     OriginalErgebnis = decWert;
                                 }
-                                // Counts only the tenth digit. Example: 9.7 gives 7, up to
-                                // floating-point error in the subtraction.
+                                // Counts only the tenth digit. Example: 9.7 gives 7. The tenth is
+                                // rounded again after the subtraction, so it holds no
+                                // floating-point error.
                                 if (Convert.ToInt16(disziplin["Ring0xZehntel"]) != 0)
                                 {
                                     double decAbsRinge = Math.Abs(Math.Round(Convert.ToDouble(hit.decimalscore), 1));
                                     long lAbsLRinge = (long)decAbsRinge;
-                                    double decZehntel = decAbsRinge - lAbsLRinge;                                    
+                                    double decZehntel = Math.Round(decAbsRinge - lAbsLRinge, 1);                                    
 
                                     serie.Ergebnis += decZehntel * 10;
                                     Ergebnis += decZehntel * 10;
@@ -407,23 +408,23 @@ namespace WM_SportQuantum
                                     OriginalErgebnis = lAbsLRinge + (decZehntel * 10);
                                 }
 
-                                // After every 10 hits within the series, the running 10-hit total
-                                // is appended as 8 characters, padded with zeros on the left and
-                                // cut to the last 8 characters. Example: 98.4 gives "000098.4".
+                                // After every 10 hits within the series, the running 10-hit total,
+                                // rounded to one decimal, is appended as 8 characters, padded with
+                                // zeros on the left and cut to the last 8 characters. Example: 98.4
+                                // gives "000098.4".
                                 if (hitCounter % 10 == 0)
                                 {
                                     //Serienergebnis
-                                    string strSerienWert = "00000000" + Ergebnis.ToString();
+                                    string strSerienWert = "00000000" + Math.Round(Ergebnis, 1).ToString();
                                     strSerienWert = strSerienWert.Substring(strSerienWert.Length - 8);
 
                                     serie.Folge += strSerienWert;
                                     Ergebnis = 0;
                                 }
 
-                                // The divider text is converted with a comma decimal separator, so
-                                // the conversion relies on a culture that reads the comma as the
-                                // decimal mark.
-                                double teilerEinzelwert = TeilerNachFaktorPruefung(dtMeldeDisziplinen, Math.Round(Convert.ToDouble(hit.divider.Replace(".", ",")), 1), serie.WTyp);
+                                // The divider text is read in the invariant culture, a comma
+                                // counting as the dot, so any culture reads "23.47" as 23.47.
+                                double teilerEinzelwert = TeilerNachFaktorPruefung(dtMeldeDisziplinen, Math.Round(Convert.ToDouble(hit.divider.Replace(",", "."), CultureInfo.InvariantCulture), 1), serie.WTyp);
                                 
                                 serie.EinzelfolgeTeiler = serie.EinzelfolgeTeiler + teilerEinzelwert.ToString() + "|";
 
@@ -506,7 +507,7 @@ namespace WM_SportQuantum
                                 schuss.DisziId = Convert.ToInt32(disziplin["ID"]);
 
                                 schuss.MeytonTargetID = uidResult;
-                                var tmpWaffen = dtWaffen.Select("KZ = '" + result.weapon + "'").ToList();
+                                var tmpWaffen = dtWaffen.Select("KZ = '" + result.weapon?.Replace("'", "''") + "'").ToList();
                                 if (tmpWaffen.Count > 0)
                                 {
                                     schuss.WTyp = tmpWaffen[0]["KZ"].ToString();
@@ -517,7 +518,7 @@ namespace WM_SportQuantum
                                 }
                                 schuss.Art = "T";
 
-                                double dblTeiler = Math.Round(Convert.ToDouble(hit.divider.Replace(".",",")),1);
+                                double dblTeiler = Math.Round(Convert.ToDouble(hit.divider.Replace(",", "."), CultureInfo.InvariantCulture),1);
                                 dblTeiler = TeilerNachFaktorPruefung(dtMeldeDisziplinen, dblTeiler, schuss.WTyp);
 
                                 if (dblTeiler < diszMaxResult)
@@ -561,7 +562,7 @@ namespace WM_SportQuantum
                                 hitCounter++;
                                 schuss.Datum = hit.datetime;
 
-                                var tmpWaffen = dtWaffen.Select("KZ = '" + result.weapon + "'").ToList();
+                                var tmpWaffen = dtWaffen.Select("KZ = '" + result.weapon?.Replace("'", "''") + "'").ToList();
                                 if (tmpWaffen.Count > 0)
                                 {
                                     schuss.WTyp = tmpWaffen[0]["KZ"].ToString();
@@ -583,9 +584,9 @@ namespace WM_SportQuantum
                                 // The best, meaning smallest, raw divider of the series is
                                 // tracked. The ESA factor is applied only once, at the end of the
                                 // series.
-                                if (dblTeiler > Convert.ToDouble(hit.divider.Replace(".", ",")))
+                                if (dblTeiler > Convert.ToDouble(hit.divider.Replace(",", "."), CultureInfo.InvariantCulture))
                                 {                                    
-                                    dblTeiler = Convert.ToDouble(hit.divider.Replace(".", ","));
+                                    dblTeiler = Convert.ToDouble(hit.divider.Replace(",", "."), CultureInfo.InvariantCulture);
                                 }
 
                                 if (hitCounter == Convert.ToInt32(disziplin["RingSerie"]))
@@ -676,7 +677,7 @@ namespace WM_SportQuantum
             {
                 SQResult result = JsonSerializer.Deserialize<SQResult>(r.ReadToEnd());
 
-                if (result.startnumber != null)
+                if (!String.IsNullOrEmpty(result.startnumber))
                 {
                     DataRow schuetze = GetWMShotSchuetze(result.startnumber, dtSchuetzen);
                     if (schuetze["ID"] == DBNull.Value)
@@ -695,7 +696,7 @@ namespace WM_SportQuantum
                             // created with the name also used as the short name.
                             OleDbDataAdapter da = dbZugriff.WettkampfTabelle("Verein", "", out dtVereine);
 
-                            List<DataRow> dtVerein = dtVereine.Select("Name = '" + result.club +"'").ToList();
+                            List<DataRow> dtVerein = dtVereine.Select("Name = '" + result.club.Replace("'", "''") +"'").ToList();
                             if (dtVerein.Count > 0)
                             {
                                 vereinId = Convert.ToInt32(dtVerein[0]["ID"]);
@@ -713,7 +714,7 @@ namespace WM_SportQuantum
                                 // by the database can be read back.
                                 da = dbZugriff.WettkampfTabelle("Verein", "", out dtVereine);
 
-                                List<DataRow> dtNeuVerein = dtVereine.Select("Name = '" + result.club.ToString() + "'").ToList();
+                                List<DataRow> dtNeuVerein = dtVereine.Select("Name = '" + result.club.Replace("'", "''") + "'").ToList();
                                 if (dtNeuVerein.Count > 0)
                                 {
                                     vereinId = Convert.ToInt32(dtNeuVerein[0]["ID"]);
@@ -727,7 +728,7 @@ namespace WM_SportQuantum
                             DataTable dtMannschaften;
                             OleDbDataAdapter da = dbZugriff.WettkampfTabelle("Mannschaften", "", out dtMannschaften);
 
-                            List<DataRow> dtMann = dtMannschaften.Select("MannName = '" + result.team + "'").ToList();
+                            List<DataRow> dtMann = dtMannschaften.Select("MannName = '" + result.team.Replace("'", "''") + "'").ToList();
                             if (dtMann.Count > 0)
                             {
                                 mannId = Convert.ToInt32(dtMann[0]["ID"]);
@@ -743,7 +744,7 @@ namespace WM_SportQuantum
                                 // the newly inserted team.
                                 da = dbZugriff.WettkampfTabelle("Mannschaften", "", out dtMannschaften);
 
-                                List<DataRow> dtNeuMann = dtMannschaften.Select("MannName = '" + result.team + "'").ToList();
+                                List<DataRow> dtNeuMann = dtMannschaften.Select("MannName = '" + result.team.Replace("'", "''") + "'").ToList();
                                 if (dtNeuMann.Count > 0)
                                 {
                                     mannId = Convert.ToInt32(dtNeuMann[0]["ID"]);
@@ -776,7 +777,7 @@ namespace WM_SportQuantum
 
                             // A class whose name equals the file's age group name overrides the
                             // class computed from the age, and it also sets the Auflage flag.
-                            List<DataRow> dtKlasse = dtKlassen.Select("Klasse = '" + result.ageGroupName + "'").ToList();
+                            List<DataRow> dtKlasse = dtKlassen.Select("Klasse = '" + result.ageGroupName?.Replace("'", "''") + "'").ToList();
                             if (dtKlasse.Count > 0)
                             {
                                 bKlasse = Convert.ToBoolean(dtKlasse[0]["Auflage"]);
@@ -873,18 +874,18 @@ namespace WM_SportQuantum
                     if (DateTime.Compare(refDatumVon, gebDatum) <= 0 && DateTime.Compare(refDatumBis, gebDatum) >= 0 && !Convert.ToBoolean(dtRow["Auflage"]))
                     {
                         // SQ Import erlaubt keine Gemischte Klasse, d.h. bei männlichen Aktiven suchen, im anderen Fall weibliche Aktive suchen
-                        if (dtRow["Geschlecht"].ToString() == "1" && geschlecht.ToUpper() == "M")
+                        if (dtRow["Geschlecht"].ToString() == "1" && geschlecht?.ToUpper() == "M")
                         {
                             klassenId = Convert.ToInt32(dtRow["ID"]);
                         }
 
-                        if (dtRow["Geschlecht"].ToString() == "2" && geschlecht.ToUpper() != "M")
+                        if (dtRow["Geschlecht"].ToString() == "2" && geschlecht?.ToUpper() != "M")
                         {
                             klassenId = Convert.ToInt32(dtRow["ID"]);
                         }
 
                         // Gemischte Klasse
-                        if (dtRow["Geschlecht"] == null || dtRow["Geschlecht"].ToString() == "0")
+                        if (dtRow["Geschlecht"] == DBNull.Value || dtRow["Geschlecht"].ToString() == "0")
                         {
                             klassenId = Convert.ToInt32(dtRow["ID"]);
                         }

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -190,15 +191,15 @@ namespace WM_SportQuantum
         {            
             daSchuetzen = dbZugriff.WettkampfTabelle("Schützen", "", out this.dtSchuetzenTemp);
             dtSchuetzen = this.dtSchuetzenTemp;
-            // With a null or empty start number the filter stays empty.
+            // With a null or empty start number the filter stays empty, and no shooter is found.
             string sSearch = "";
             if (!string.IsNullOrEmpty(startnummer))
             {
                 // The start number is compared as a quoted text literal in the DataTable filter.
-                sSearch = "Startnummer = '" + startnummer + "'";             
+                sSearch = "Startnummer = '" + startnummer.Replace("'", "''") + "'";             
             }
             List<DataRow> query = dtSchuetzen.Select(sSearch).ToList();
-            if (query.Count > 0)
+            if (sSearch != "" && query.Count > 0)
             {
                 // Only the first match is used; duplicate start numbers are ignored.
                 return query[0]; 
@@ -307,10 +308,15 @@ namespace WM_SportQuantum
                             // combination's Kombination_SQ row, for example 4 × 10 = 40. Fewer
                             // hits reject the file; more hits are accepted.
                             List<DataRow> query2 = dtKombinationenSQ.Select("KombiID = " + iKombiID.ToString()).ToList();
+                            // Without a Kombination_SQ row the count stays 0, and any number of
+                            // hits passes.
                             int iAnzSchuss = 0;
                             //Combination was selected for import
                             //Check number of shots
-                            iAnzSchuss = Convert.ToInt32(query2[0]["Einzelserie"]) * Convert.ToInt32(query2[0]["AufteilungSerie"]);
+                            if (query2.Count > 0)
+                            {
+                                iAnzSchuss = Convert.ToInt32(query2[0]["Einzelserie"]) * Convert.ToInt32(query2[0]["AufteilungSerie"]);
+                            }
                             if (resultJson.hits.Length < iAnzSchuss)
                             {
                                 sFehler = "Zu wenig Treffer in " + fileInfo.Name;
@@ -468,10 +474,10 @@ namespace WM_SportQuantum
                                 rowGrafikSchuss["X"] = Math.Round(Convert.ToDouble(gHit.x * 100), 2);
                                 rowGrafikSchuss["Y"] = Math.Round(Convert.ToDouble(gHit.y * 100), 2);
                                 rowGrafikSchuss["Ringwert"] = gHit.decimalscore;
-                                // The divider arrives as text with a dot. The dot is replaced by a
-                                // comma before conversion with the current culture, and the value
-                                // is rounded to one decimal, so "23.47" becomes 23.5.
-                                rowGrafikSchuss["Teiler"] = Math.Round(Convert.ToDouble(gHit.divider.Replace(".", ",")), 1);
+                                // The divider arrives as text with a dot. It is read in the
+                                // invariant culture, a comma counting as the dot, and the value is
+                                // rounded to one decimal, so "23.47" becomes 23.5.
+                                rowGrafikSchuss["Teiler"] = Math.Round(Convert.ToDouble(gHit.divider.Replace(",", "."), CultureInfo.InvariantCulture), 1);
 
                                 dtGrafik_Schuss.Rows.Add(rowGrafikSchuss);
                             }
@@ -558,7 +564,7 @@ namespace WM_SportQuantum
                                     // The JSON weapon code is kept if the Waffen table contains
                                     // it; otherwise "LG" is used. The result is the same for all
                                     // hits of the file.
-                                    var queryWaffen = dtWaffenTemp.Select("KZ = '" + resultJson.weapon + "'").ToList();
+                                    var queryWaffen = dtWaffenTemp.Select("KZ = '" + resultJson.weapon?.Replace("'", "''") + "'").ToList();
                                     if (queryWaffen.Count > 0)
                                     {
                                         //Waffe gefunden und zugeordnet
@@ -734,7 +740,7 @@ namespace WM_SportQuantum
                                     // scored 0, is converted, rounded to one decimal and divided
                                     // by the weapon factor before it is appended with a "|"
                                     // separator.
-                                    double dblTeilerWert = TeilerNachFaktorPruefung(dtMeldeDisziplinenTemp, Math.Round(Convert.ToDouble(schuss.divider.Replace(".", ",")), 1), schussSerie.WTyp);
+                                    double dblTeilerWert = TeilerNachFaktorPruefung(dtMeldeDisziplinenTemp, Math.Round(Convert.ToDouble(schuss.divider.Replace(",", "."), CultureInfo.InvariantCulture), 1), schussSerie.WTyp);
 
                                     //Ringe:Teiler
                                     schussSerie.EinzelfolgeTeiler = schussSerie.EinzelfolgeTeiler + dblTeilerWert.ToString() + "|";
@@ -854,7 +860,7 @@ namespace WM_SportQuantum
                                     schussTeiler.MeytonTargetID = uidResult;
 
                                     //Waffentyp zuweisen
-                                    var queryWaffen = dtWaffenTemp.Select("KZ = '" + resultJson.weapon + "'").ToList();
+                                    var queryWaffen = dtWaffenTemp.Select("KZ = '" + resultJson.weapon?.Replace("'", "''") + "'").ToList();
                                     // The same weapon fallback as for ring series applies.
                                     if (queryWaffen.Count > 0)
                                     {
@@ -871,7 +877,7 @@ namespace WM_SportQuantum
                                     schussTeiler.Art = "T";
 
                                     //Teiler
-                                    double dblTeilerWert = Math.Round(Convert.ToDouble(schuss.divider.Replace(".", ",")), 1);
+                                    double dblTeilerWert = Math.Round(Convert.ToDouble(schuss.divider.Replace(",", "."), CultureInfo.InvariantCulture), 1);
 
                                     //Teilerfaktor nach Angaben der ESA (Normalerweise bei LP zu beachten, hier jedoch auch bei LGO-ST/-F)
                                     dblTeilerWert = TeilerNachFaktorPruefung(dtMeldeDisziplinenTemp, dblTeilerWert, schussTeiler.WTyp);
@@ -934,7 +940,7 @@ namespace WM_SportQuantum
 
                                     schussTeiler.Datum = resultJson.hits[0].datetime;
                                     
-                                    var queryWaffen = dtWaffenTemp.Select("KZ = '" + resultJson.weapon + "'").ToList();
+                                    var queryWaffen = dtWaffenTemp.Select("KZ = '" + resultJson.weapon?.Replace("'", "''") + "'").ToList();
                                     if (queryWaffen.Count > 0)
                                     {
                                         //Waffe gefunden und zugeordnet
@@ -962,9 +968,9 @@ namespace WM_SportQuantum
                                     // Keeps the smallest divider of the series, so 45.3, 12.8 and
                                     // 30.0 leave 12.8. The weapon factor is applied only once,
                                     // when the series ends.
-                                    if (dblTeilerWert > Convert.ToDouble(schuss.divider.Replace(".", ",")))
+                                    if (dblTeilerWert > Convert.ToDouble(schuss.divider.Replace(",", "."), CultureInfo.InvariantCulture))
                                     {
-                                        dblTeilerWert = Convert.ToDouble(schuss.divider.Replace(".", ","));
+                                        dblTeilerWert = Convert.ToDouble(schuss.divider.Replace(",", "."), CultureInfo.InvariantCulture);
                                     }
 
                                     // A full series is finished here: factor, limit and result are
@@ -1073,7 +1079,7 @@ namespace WM_SportQuantum
 
                 SQResult resultJson = JsonSerializer.Deserialize<SQResult>(json);
                 // A file without a start number creates nothing.
-                if (resultJson.startnumber != null)
+                if (!string.IsNullOrEmpty(resultJson.startnumber))
                 {
                     // GetWMShotSchuetze reloads the shooter table. The unattached row it returns
                     // when nothing is found is the row filled and added below.
@@ -1199,7 +1205,7 @@ namespace WM_SportQuantum
                             DataTable dtSchuetzenklassen;
                             dbZugriff.WettkampfTabelle("Schützenklassen", "", out dtSchuetzenklassen);
 
-                            var query = dtSchuetzenklassen.Select("Klasse = '" + resultJson.ageGroupName + "'");
+                            var query = dtSchuetzenklassen.Select("Klasse = '" + resultJson.ageGroupName?.Replace("'", "''") + "'");
                             if (query.Length > 0)
                             {
                                 blnAuflage = Convert.ToBoolean(query[0]["Auflage"]);
@@ -1300,17 +1306,17 @@ namespace WM_SportQuantum
                     {
                         if (!Convert.ToBoolean(dtRow["Auflage"]))
                         {
-                            // Gender code 1 accepts "M" in any case, 2 accepts every other value,
-                            // and 0 accepts all.
-                            if (dtRow["Geschlecht"].ToString() == "1" && geschlecht.ToUpper() == "M")
+                            // Gender code 1 accepts "M" in any case, 2 accepts every other value
+                            // and no gender, and 0 or an empty code accepts all.
+                            if (dtRow["Geschlecht"].ToString() == "1" && geschlecht?.ToUpper() == "M")
                             {
                                 iKlassenID = Convert.ToInt32(dtRow["ID"]);
                             }
-                            if (dtRow["Geschlecht"].ToString() == "2" && geschlecht.ToUpper() != "M")
+                            if (dtRow["Geschlecht"].ToString() == "2" && geschlecht?.ToUpper() != "M")
                             {
                                 iKlassenID = Convert.ToInt32(dtRow["ID"]);
                             }
-                            if (dtRow["Geschlecht"] == null || dtRow["Geschlecht"].ToString() == "0")
+                            if (dtRow["Geschlecht"] == DBNull.Value || dtRow["Geschlecht"].ToString() == "0")
                             {
                                 iKlassenID = Convert.ToInt32(dtRow["ID"]);
                             }
@@ -1385,9 +1391,13 @@ namespace WM_SportQuantum
             }
 
 
-            // Each Update has its own try, so a concurrency conflict in one table, such as a row
-            // already deleted by another process, does not stop the others. Such conflicts are
-            // silently skipped.
+            // Each adapter goes on past a row whose deletion meets a concurrency conflict, such as a
+            // row already deleted by another process, so the other deletions are still sent. Such
+            // conflicts are silently skipped.
+            daSchuss.ContinueUpdateOnError = true;
+            daRinge.ContinueUpdateOnError = true;
+            daGrafik_Schuss.ContinueUpdateOnError = true;
+            daGrafik_Scheibe.ContinueUpdateOnError = true;
             try
             {
                 try

@@ -272,8 +272,8 @@ namespace WM_SportQuantum
 		}
 
 		/// <summary>
-		/// Accepts either one positive integer or a range "a-b". The single-number case rejects a
-		/// leading sign. In the range case the split is at the first "-", so a negative first part
+		/// Accepts either one positive integer or a range "a-b" of two. A leading sign is rejected in
+		/// either case. In the range case the split is at the first "-", so a negative first part
 		/// cannot be written.
 		/// </summary>
 		public static bool IsVonBisGroesser0(string p_Eingabe)
@@ -289,11 +289,11 @@ namespace WM_SportQuantum
 			}
 			string p_Eingabe2 = p_Eingabe.Substring(0, num).Trim();
 			string p_Eingabe3 = p_Eingabe.Substring(num + 1, p_Eingabe.Length - num - 1).Trim();
-			if (!IsIntGroesser0(p_Eingabe2) && !p_Eingabe2.Trim().StartsWith("-") && !p_Eingabe2.Trim().StartsWith("+"))
+			if (!IsIntGroesser0(p_Eingabe2) || p_Eingabe2.Trim().StartsWith("-") || p_Eingabe2.Trim().StartsWith("+"))
 			{
 				return false;
 			}
-			if (!IsIntGroesser0(p_Eingabe3) && !p_Eingabe3.Trim().StartsWith("-") && !p_Eingabe3.Trim().StartsWith("+"))
+			if (!IsIntGroesser0(p_Eingabe3) || p_Eingabe3.Trim().StartsWith("-") || p_Eingabe3.Trim().StartsWith("+"))
 			{
 				return false;
 			}
@@ -544,7 +544,7 @@ namespace WM_SportQuantum
 			}
 			if (ss.IsNumeric())
 			{
-				short num = Convert.ToInt16(ss);
+				int num = Convert.ToInt32(ss);
 				if (num <= 0)
 				{
 					return null;
@@ -574,11 +574,11 @@ namespace WM_SportQuantum
 		{
 			if (ss.IsNumeric())
 			{
-				if (Convert.ToInt16(ss) == -1 || Convert.ToInt16(ss) == 0)
+				if (Convert.ToInt32(ss) == -1 || Convert.ToInt32(ss) == 0)
 				{
 					return 0;
 				}
-				return Convert.ToInt16(ss);
+				return Convert.ToInt32(ss);
 			}
 			return 0;
 		}
@@ -590,11 +590,11 @@ namespace WM_SportQuantum
 		{
 			if (ss.IsNumeric())
 			{
-				if (Convert.ToInt16(ss) == -1)
+				if (Convert.ToInt32(ss) == -1)
 				{
 					return null;
 				}
-				return Convert.ToInt16(ss);
+				return Convert.ToInt32(ss);
 			}
 			return 0;
 		}

@@ -35,14 +35,21 @@ namespace WM_SportQuantum.DAL
 
         /// <summary>
         /// Runs a statement without results and returns the number of affected rows. The connection
-        /// is not closed if the command throws.
+        /// is closed even if the command throws.
         /// </summary>
         public int SQLDBCommand(string sSQL)
         {
             WettkampfOeffnen(WettkampfDatei);
             OleDbCommand cmd = new OleDbCommand(sSQL, _connect);
-            int rf = cmd.ExecuteNonQuery();
-            WettkampfSchliessen();
+            int rf;
+            try
+            {
+                rf = cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                WettkampfSchliessen();
+            }
             return rf;
         }
 
@@ -64,9 +71,14 @@ namespace WM_SportQuantum.DAL
             // commands. It needs a primary key in the table for the update and delete commands.
             OleDbCommandBuilder cb = new OleDbCommandBuilder(adapter);
             dataTable = new DataTable();
-            adapter.Fill(dataTable);
-
-            WettkampfSchliessen();
+            try
+            {
+                adapter.Fill(dataTable);
+            }
+            finally
+            {
+                WettkampfSchliessen();
+            }
             return adapter;
         }
 
@@ -79,9 +91,14 @@ namespace WM_SportQuantum.DAL
             OleDbDataAdapter adapter = new OleDbDataAdapter("Select * from " + sTabelle, _connect);
             OleDbCommandBuilder cb = new OleDbCommandBuilder(adapter);
             dataTable = new DataTable();
-            adapter.Fill(dataTable);
-
-            WettkampfSchliessen();
+            try
+            {
+                adapter.Fill(dataTable);
+            }
+            finally
+            {
+                WettkampfSchliessen();
+            }
             return adapter;
         }
 
@@ -95,9 +112,14 @@ namespace WM_SportQuantum.DAL
             OleDbDataAdapter adapter = new OleDbDataAdapter("Select * from " + sTabelle, _connect);
             OleDbCommandBuilder cb = new OleDbCommandBuilder(adapter);
             dataTable = new DataTable();
-            adapter.Fill(dataTable);
-
-            WettkampfSchliessen();
+            try
+            {
+                adapter.Fill(dataTable);
+            }
+            finally
+            {
+                WettkampfSchliessen();
+            }
             return adapter;
         }
 

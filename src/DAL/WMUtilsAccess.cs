@@ -39,9 +39,14 @@ namespace WM_SportQuantum.DAL
             OleDbDataAdapter adapter = new OleDbDataAdapter("Select * from " + sTabelle, _connect);
             OleDbCommandBuilder cb = new OleDbCommandBuilder(adapter);
             dataTable = new DataTable();
-            adapter.Fill(dataTable);
-
-            WMUtilsSchliessen();
+            try
+            {
+                adapter.Fill(dataTable);
+            }
+            finally
+            {
+                WMUtilsSchliessen();
+            }
             return adapter;
         }
     }

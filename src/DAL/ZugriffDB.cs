@@ -510,8 +510,9 @@ namespace WM_SportQuantum.DAL
 
 			var wmKombinationSql = "";
 			wmKombinationSql = wmKombinationSql + "";
-			wmKombinationSql = wmKombinationSql + " SELECT Kombination_Name.ID, Kombination_Name.KombinationsName, MeldeDisziplin.ScheibenKZ, MeldeDisziplin.MeldeKZ, MeldeDisziplin.MeldeDisziplin, MeldeDisziplin.TeilerfaktorESA ";
-			wmKombinationSql = wmKombinationSql + " FROM Kombination_Name LEFT JOIN MeldeDisziplin ON Kombination_Name.SPOID = MeldeDisziplin.ID ";
+			wmKombinationSql = wmKombinationSql + " SELECT Kombination_Name.ID, Kombination_Name.KombinationsName, MeldeDisziplin.ScheibenKZ, MeldeDisziplin.MeldeKZ, MeldeDisziplin.MeldeDisziplin, MeldeDisziplin.TeilerfaktorESA, Kombination_SQ.ScheibenTyp ";
+			// The card name comes from the combination's Kombination_SQ row, as in SQDisziplinen.
+			wmKombinationSql = wmKombinationSql + " FROM (Kombination_Name LEFT JOIN MeldeDisziplin ON Kombination_Name.SPOID = MeldeDisziplin.ID) LEFT JOIN Kombination_SQ ON Kombination_Name.ID = Kombination_SQ.KombiID ";
 			Connect();
             DataSet wmKombinationResult = new DataSet();
 			var adapter0 = new OleDbDataAdapter(wmKombinationSql, this._connect);

@@ -20,7 +20,7 @@ INSERT INTO Disziplin VALUES
   (1, -1, 0, 10, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0),
   (2, 0, -1, 10, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0),
   (3, -1, -1, 10, 0, 0, 0, 0, 0, 0, 0, 1, 100, 100);
-INSERT INTO Kombination_Name VALUES (1, 'LG 20 Schuss', 2), (2, 'LG Teiler', 1), (3, 'LP DSB-Wertung', 3), (4, 'LG Probe', 4);
+INSERT INTO Kombination_Name VALUES (1, 'LG 20 Schuss', 2, 1), (2, 'LG Teiler', 1, 1), (3, 'LP DSB-Wertung', 3, 2), (4, 'LG Probe', 4, 1);
 INSERT INTO Kombination_SQ (KombiID, Export, Waffe, ScheibenTyp, EinzelSerie, AufteilungSerie, AnzeigeErgebnis,
   AnzeigeTeiler, UebergabeIntervall, WettkampfDauer, ProbeDauer, Probeschuss, ProbeUmschaltung, Disziplinausblenden,
   Zentrumverschieben, FarbeAussen, FarbeInnen, FarbeBildschirm, KasseVerbuchen, KasseDisziplinAnzeige, KasseAnzahlKauefe,

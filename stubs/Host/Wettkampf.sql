@@ -3,7 +3,7 @@
 -- INT, Integer is SMALLINT, Yes/No is BIT (Yes is -1), Date is DATETIME, Double is DOUBLE and
 -- Currency is CURRENCY.
 CREATE TABLE Wettkampf (ID INTEGER PRIMARY KEY AUTOINCREMENT, Bezeichnung TEXT, Bezeichnung2 TEXT, Ort TEXT, MeytonKZ TEXT, RefDatum DATETIME, SortedKombi SMALLINT);
-CREATE TABLE Kombination_Name (ID INTEGER PRIMARY KEY AUTOINCREMENT, KombinationsName TEXT, CmdIndex SMALLINT);
+CREATE TABLE Kombination_Name (ID INTEGER PRIMARY KEY AUTOINCREMENT, KombinationsName TEXT, CmdIndex SMALLINT, SPOID INT);
 CREATE TABLE Kombination_SQ (ID INTEGER PRIMARY KEY AUTOINCREMENT, KombiID INT, Export BIT, Waffe TEXT, ScheibenTyp TEXT,
   EinzelSerie INT, AufteilungSerie INT, AnzeigeErgebnis SMALLINT, AnzeigeTeiler BIT, UebergabeIntervall SMALLINT,
   WettkampfDauer INT, ProbeDauer INT, Probeschuss INT, ProbeUmschaltung BIT, Disziplinausblenden BIT, Zentrumverschieben BIT,

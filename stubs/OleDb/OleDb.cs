@@ -104,6 +104,8 @@ namespace System.Data.OleDb
         }
 
         public int Update(DataTable dataTable) => Sqlite.Update(dataTable);
+
+        public bool ContinueUpdateOnError { get => Sqlite.ContinueUpdateOnError; set => Sqlite.ContinueUpdateOnError = value; }
     }
 
     public class OleDbCommandBuilder

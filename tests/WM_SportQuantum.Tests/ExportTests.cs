@@ -94,6 +94,14 @@ namespace WM_SportQuantum.Tests
         }
 
         [Fact]
+        public void DisziplinenAlt_AlleKombinationenMitKartenname()
+        {
+            var disziplinen = new ZugriffDB(umgebung.Wettkampf).SQDisziplinen_ALT().Rows.Cast<System.Data.DataRow>();
+            Assert.Equal(new[] { "LG10", "LG10", "LP10", "LG10" }, disziplinen.Select(d => (string)d["cardName"]));
+            Assert.Equal(new[] { "LG", "LG", "LP", "LG" }, disziplinen.Select(d => (string)d["weapons"]));
+        }
+
+        [Fact]
         public void Wettkampfexport_SortedKombiEinsOrdnetNachNamen()
         {
             umgebung.Tabelle("Wettkampf", t => t.Rows[0]["SortedKombi"] = 1);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -248,12 +249,38 @@ namespace WM_SportQuantum.Tests
             // "LG 20 Schuss" asks for Einzelserie 10 x AufteilungSerie 2 = 20 hits.
             string zuWenig = Datei("a_A5.json", "LG 20 Schuss", Gleich(19, 9.0, "20.0"));
             Assert.Equal(Tuple.Create(false, "Zu wenig Treffer in a_A5.json"), Importieren(zuWenig, true));
+            // A file without a start number belongs to no shooter.
+            Assert.Equal(Tuple.Create(false, "Startnummer fehlt:  in a_A6.json"), Importieren(Datei("a_A6.json", "LG 20 Schuss", zehn, startnummer: "")));
 
             foreach (string tabelle in new[] { "SchussSerien", "Schuss", "Grafik_Scheibe", "Grafik_Schuss", "Kasse_Eingang" })
             {
                 Assert.Empty(Zeilen(tabelle));
             }
             Assert.True(Importieren(zuWenig).Item1);
+        }
+
+        [Fact]
+        public void Schussanzahl_OhneKombinationSQZeile_WirdNichtGeprueft()
+        {
+            umgebung.Tabelle("Kombination_SQ", t => t.Select("KombiID = 1")[0].Delete());
+            Assert.True(Importieren(Datei("a_S1.json", "LG 20 Schuss", Gleich(19, 9.0, "20.0")), true).Item1);
+        }
+
+        [Fact]
+        public void Teiler_MitPunktAuchInEnglischerKultur()
+        {
+            CultureInfo kultur = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                Assert.True(Importieren(Datei("a_E1.json", "LG Teiler", Treffer((9.9, "23.47")))).Item1);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = kultur;
+            }
+            Assert.Equal(23.5, Assert.Single(Zeilen("Schuss"))["Ergebnis"]);
+            Assert.Equal(23.5, Assert.Single(Zeilen("Grafik_Schuss"))["Teiler"]);
         }
     }
 }

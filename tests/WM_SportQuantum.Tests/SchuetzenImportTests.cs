@@ -68,6 +68,8 @@ namespace WM_SportQuantum.Tests
             Assert.Equal(0, frau["lMannID"]);
 
             Assert.Equal(1, Importieren(new SQResult { startnumber = "22", lastName = "Hahn", firstName = "Otto", gender = "M", birthday = "1996-07-08" })["KlassenID"]);
+            // Without a gender the shooter is stored as "W" and gets the women's class.
+            Assert.Equal(2, Importieren(new SQResult { startnumber = "24", lastName = "Ohne", firstName = "Angabe", birthday = "1996-07-08" })["KlassenID"]);
 
             // A class named in the file wins, and only such a class sets Auflage.
             DataRow auflage = Importieren(new SQResult { startnumber = "23", lastName = "Alt", firstName = "Emil", gender = "M", birthday = "1950-02-03", ageGroupName = "Senioren Auflage" });
@@ -81,6 +83,9 @@ namespace WM_SportQuantum.Tests
         public void VorhandenerSchuetze_BleibtUnveraendert()
         {
             DataRow huber = Importieren(new SQResult { startnumber = "1", lastName = "Anders", firstName = "Berta", gender = "M", birthday = "2000-01-01", club = "Neuer Verein" });
+
+            // A file without a start number creates no shooter.
+            new BLSportquantum(umgebung.Wettkampf).ImportSchuetzen(ImportTests.Schreiben(umgebung.Ordner, "s_leer.json", new SQResult { startnumber = "", lastName = "Leer", hits = new Hit[0] }));
 
             Assert.Equal("Huber, Anna", huber["Name"]);
             Assert.Equal("W", huber["Geschlecht"]);

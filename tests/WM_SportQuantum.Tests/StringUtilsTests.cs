@@ -32,6 +32,19 @@ namespace WM_SportQuantum.Tests
             Assert.Equal(0, "0".NumericIntegerID());
             Assert.Equal(0, "x".NumericIntegerID());
             Assert.Equal(2, "2".NumericIntegerID());
+            Assert.Equal(40000, "40000".NumericIntegerID());
+            Assert.Equal(40000, "40000".NumericIntegerFromKeyWithNullOrMinusEins());
+        }
+
+        [Fact]
+        public void IsVonBisGroesser0_ZahlOderBereichPositiverZahlenOhneVorzeichen()
+        {
+            Assert.True(StringUtils.IsVonBisGroesser0("3"));
+            Assert.True(StringUtils.IsVonBisGroesser0("3-5"));
+            Assert.False(StringUtils.IsVonBisGroesser0("+3"));
+            Assert.False(StringUtils.IsVonBisGroesser0("3-x"));
+            Assert.False(StringUtils.IsVonBisGroesser0("3--5"));
+            Assert.False(StringUtils.IsVonBisGroesser0("3-+5"));
         }
 
         [Fact]
