@@ -1072,7 +1072,6 @@ namespace WM_SportQuantum
         /// </summary>
         public void ImportSchuetzen(string sJsonDatei)
         {
-            var fileInfo = new FileInfo(sJsonDatei);
             using (StreamReader reader = new StreamReader(sJsonDatei))
             {
                 var json = reader.ReadToEnd();

@@ -1,6 +1,5 @@
 using System.Data;
 using System.Data.OleDb;
-using System.Linq;
 
 namespace WM_SportQuantum.DAL
 {

@@ -2,22 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
-using System.Windows.Forms;
 using System.IO;
-using WM_SportQuantum;
-using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Linq;
-using WM_SportQuantum.Model;
 using System.Text;
-using System.Text.Json;
-using System.Data.SqlClient;
-using System.Data.Common;
-using System.CodeDom;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 using System.Security.Cryptography;
 using System.Runtime.Serialization;
-using static System.Collections.Specialized.BitVector32;
 
 namespace WM_SportQuantum.DAL
 {
@@ -29,7 +19,6 @@ namespace WM_SportQuantum.DAL
 		/// closes it afterwards.
 		/// </summary>
 		private OleDbConnection _connect;
-		private DataSet dsGrafikScheibe;
 		private string sWettkampfname;
 		private string sWettkampfkennzeichen;
 
@@ -75,7 +64,6 @@ namespace WM_SportQuantum.DAL
 
         public DataSet SPOAnmeldungen(string startnummer)
         {
-            var xsModus = "";
             var sql = "";
             sql += " SELECT Schützen.Startnummer as startnumber, MeldeDisziplin.MeldeKZ as weaponkey, MeldeDisziplin.MeldeDisziplin as weaponname, MeldeDisziplin.ScheibenKZ as weapon";
             sql += " FROM (Schuetzen_SPO_Anmeldungen INNER JOIN MeldeDisziplin ON Schuetzen_SPO_Anmeldungen.SPOID = MeldeDisziplin.ID) INNER JOIN Schützen ON Schuetzen_SPO_Anmeldungen.SchuetzeID = Schützen.ID";
@@ -124,7 +112,6 @@ namespace WM_SportQuantum.DAL
                 // This matches on the text start number. A shooter with no registrations ends up
                 // with an empty weapons list, not null.
                 var weaponRows = shooterList.Tables["weaponregistrations"].Select($"startnumber = '{s.startnumber}'").ToList();
-				var weaponList = new List<Model.Weapon>();
 				foreach (DataRow wrow in weaponRows)
 				{
                     Model.Weapon w = new Model.Weapon();

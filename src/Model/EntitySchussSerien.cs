@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Xml.Serialization;
-using WM_SportQuantum.Properties;
 
 namespace WM_SportQuantum.Model
 {
