@@ -104,8 +104,8 @@ namespace WM_SportQuantum
             keyWMShotAnzeige = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\" + "VB and VBA Program Settings\\" + "DORTATIA-Shot-40" + "\\" + "Daten", true);
             // The value is used as a directory prefix and joined to the file name by plain
             // concatenation, so it must end with a path separator.
-            string sBackup = keyWMShotAnzeige.GetValue("SystemVerzeichnisUser").ToString();
-            string sWMUtilsFile = sBackup + "WMUtil.mdb";
+            string sSystemVerzeichnis = keyWMShotAnzeige.GetValue("SystemVerzeichnisUser").ToString();
+            string sWMUtilsFile = sSystemVerzeichnis + "WMUtil.mdb";
             utilsZugriff = new WMUtilsAccess(sWMUtilsFile);
             utilsZugriff.WMUtilsOeffnen(sWMUtilsFile);
             // Weapon codes (KZ) from this table are compared with the JSON weapon field whenever
@@ -307,15 +307,15 @@ namespace WM_SportQuantum
                             // The required shot count is Einzelserie × AufteilungSerie of the
                             // combination's Kombination_SQ row, for example 4 × 10 = 40. Fewer
                             // hits reject the file; more hits are accepted.
-                            List<DataRow> query2 = dtKombinationenSQ.Select("KombiID = " + iKombiID.ToString()).ToList();
+                            List<DataRow> queryKombiSQ = dtKombinationenSQ.Select("KombiID = " + iKombiID.ToString()).ToList();
                             // Without a Kombination_SQ row the count stays 0, and any number of
                             // hits passes.
                             int iAnzSchuss = 0;
                             //Combination was selected for import
                             //Check number of shots
-                            if (query2.Count > 0)
+                            if (queryKombiSQ.Count > 0)
                             {
-                                iAnzSchuss = Convert.ToInt32(query2[0]["Einzelserie"]) * Convert.ToInt32(query2[0]["AufteilungSerie"]);
+                                iAnzSchuss = Convert.ToInt32(queryKombiSQ[0]["Einzelserie"]) * Convert.ToInt32(queryKombiSQ[0]["AufteilungSerie"]);
                             }
                             if (resultJson.hits.Length < iAnzSchuss)
                             {
@@ -365,24 +365,24 @@ namespace WM_SportQuantum
                     if (!blnResultUpdated)
                     {
                         //Kasse Start-Einlage buchen
-                        var query = dtKombinationenSQ.Select("KombiID = " + iKombiID.ToString()).ToList();
-                        if (query.Count > 0)
+                        var queryKombiSQ = dtKombinationenSQ.Select("KombiID = " + iKombiID.ToString()).ToList();
+                        if (queryKombiSQ.Count > 0)
                         {
                             // KasseVerbuchen chooses the booking: 0, less than 0, or non-numeric
                             // books nothing; 1 books an open entry; any higher value books a
                             // settled entry (Offen false).
-                            if (StringUtils.NumericIntegerID(query[0]["KasseVerbuchen"].ToString()) > 0)
+                            if (StringUtils.NumericIntegerID(queryKombiSQ[0]["KasseVerbuchen"].ToString()) > 0)
                             {
                                 // One ledger entry is written for every fee definition linked to
                                 // the combination, following Kasse_DisziKombi.EinlageID to
                                 // Kasse_Verwaltung.ID. Several links give several entries.
-                                var query2 = dtKasseDisziKombi.Select("DisziKombiID = " + iKombiID.ToString()).ToList();
-                                if (query2.Count > 0)
+                                var queryDisziKombi = dtKasseDisziKombi.Select("DisziKombiID = " + iKombiID.ToString()).ToList();
+                                if (queryDisziKombi.Count > 0)
                                 {
-                                    foreach (DataRow drowDisziKombi in query2)
+                                    foreach (DataRow drowDisziKombi in queryDisziKombi)
                                     {
-                                        var query3 = dtKasseVerwaltung.Select("ID = " + drowDisziKombi["EinlageID"].ToString()).ToList();
-                                        foreach (DataRow drowVerwaltung in query3)
+                                        var queryVerwaltung = dtKasseVerwaltung.Select("ID = " + drowDisziKombi["EinlageID"].ToString()).ToList();
+                                        foreach (DataRow drowVerwaltung in queryVerwaltung)
                                         {   
                                             EntityKasseEingang entKasseEingang = new EntityKasseEingang();
                                             entKasseEingang.Startnummer = resultJson.startnumber;
@@ -390,7 +390,7 @@ namespace WM_SportQuantum
                                             // The booking carries the time of the first hit, not
                                             // the import time.
                                             entKasseEingang.DatumEingang = resultJson.hits[0].datetime;
-                                            if (StringUtils.NumericIntegerID(query[0]["KasseVerbuchen"].ToString()) == 1)
+                                            if (StringUtils.NumericIntegerID(queryKombiSQ[0]["KasseVerbuchen"].ToString()) == 1)
                                             {
                                                 //offen
                                                 entKasseEingang.Offen = true;
@@ -618,10 +618,10 @@ namespace WM_SportQuantum
                                     {
                                         if (!blnNeuerRingWert)
                                         {
-                                            double iRingZentel = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            double dblRingZentel = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
 
-                                            schussSerie.Ergebnis = schussSerie.Ergebnis + iRingZentel;
-                                            dblRingWert = dblRingWert + iRingZentel;
+                                            schussSerie.Ergebnis = schussSerie.Ergebnis + dblRingZentel;
+                                            dblRingWert = dblRingWert + dblRingZentel;
                                             dblZusatzRingWert = System.Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
                                         }
                                         else
@@ -644,12 +644,12 @@ namespace WM_SportQuantum
                                             // 0.5 sees clean tenths.
                                             double dblxZehntel = 0;
                                             double dblRingRund = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
-                                            double dblRingNachkomma = Math.Floor(dblRingRund);
-                                            double dblRingNachzehntel = Math.Round(dblRingRund - dblRingNachkomma, 1);
+                                            double dblRingVorkomma = Math.Floor(dblRingRund);
+                                            double dblRingNachzehntel = Math.Round(dblRingRund - dblRingVorkomma, 1);
 
                                             if (dblRingNachzehntel > 0.5)
                                             {
-                                                dblxZehntel = dblRingNachkomma + 0.5;
+                                                dblxZehntel = dblRingVorkomma + 0.5;
                                             }
                                             else if (dblRingNachzehntel == 0.5)
                                             {
@@ -657,7 +657,7 @@ namespace WM_SportQuantum
                                             }
                                             else
                                             {
-                                                dblxZehntel = dblRingNachkomma;
+                                                dblxZehntel = dblRingVorkomma;
                                             }
 
                                             schussSerie.Ergebnis = schussSerie.Ergebnis + dblxZehntel;
@@ -681,9 +681,9 @@ namespace WM_SportQuantum
                                             // points: 9.7 gives 7 and 10.0 gives 0. The sequence
                                             // string still shows the full 9.7.
                                             double dblRingRund = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
-                                            double dblRingNachkomma = Math.Floor(dblRingRund);
+                                            double dblRingVorkomma = Math.Floor(dblRingRund);
 
-                                            double dblRingNachzehntel = Math.Round(dblRingRund - Convert.ToInt16(dblRingNachkomma), 1);
+                                            double dblRingNachzehntel = Math.Round(dblRingRund - Convert.ToInt16(dblRingVorkomma), 1);
                                             schussSerie.Ergebnis = schussSerie.Ergebnis + (dblRingNachzehntel * 10);
                                             dblRingWert = dblRingWert + (dblRingNachzehntel * 10);
                                             dblZusatzRingWert = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
@@ -705,11 +705,11 @@ namespace WM_SportQuantum
                                             // digit as points: 9.7 gives 9 + 7 = 16, and 10.4
                                             // gives 14.
                                             double dblRingRund = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
-                                            double dblRingNachkomma = Math.Floor(dblRingRund);
+                                            double dblRingVorkomma = Math.Floor(dblRingRund);
 
-                                            double dblRingNachzehntel = Math.Round(dblRingRund - dblRingNachkomma, 1);
-                                            schussSerie.Ergebnis = schussSerie.Ergebnis + dblRingNachkomma + (dblRingNachzehntel * 10);
-                                            dblRingWert = dblRingWert + dblRingNachkomma + (dblRingNachzehntel * 10);
+                                            double dblRingNachzehntel = Math.Round(dblRingRund - dblRingVorkomma, 1);
+                                            schussSerie.Ergebnis = schussSerie.Ergebnis + dblRingVorkomma + (dblRingNachzehntel * 10);
+                                            dblRingWert = dblRingWert + dblRingVorkomma + (dblRingNachzehntel * 10);
                                             dblZusatzRingWert = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
                                         }
                                         else
@@ -1116,10 +1116,10 @@ namespace WM_SportQuantum
 
                             // Single quotes are doubled for the filter expression, so names
                             // containing an apostrophe still match.
-                            var query = dataTable.Select("Name = '" + resultJson.club.Replace("'", "''") + "'");
-                            if (query.Length > 0)
+                            var queryVerein = dataTable.Select("Name = '" + resultJson.club.Replace("'", "''") + "'");
+                            if (queryVerein.Length > 0)
                             {
-                                iVereinsID = Convert.ToInt32(query[0]["ID"]);
+                                iVereinsID = Convert.ToInt32(queryVerein[0]["ID"]);
                                 sVerein = 1;
                             }
                             else
@@ -1136,10 +1136,10 @@ namespace WM_SportQuantum
 
                                 //neu selektieren, weil dann auch eine Id existiert.
                                 adapter = dbZugriff.WettkampfTabelle("Verein", "", out dataTable);
-                                var query2 = dataTable.Select("Name = '" + resultJson.club.Replace("'", "''") + "'");
-                                if (query2.Length > 0)
+                                var queryVereinNeu = dataTable.Select("Name = '" + resultJson.club.Replace("'", "''") + "'");
+                                if (queryVereinNeu.Length > 0)
                                 {
-                                    iVereinsID = Convert.ToInt32(query2[0]["ID"]);
+                                    iVereinsID = Convert.ToInt32(queryVereinNeu[0]["ID"]);
                                     sVerein = 1;
                                 }
                             }
@@ -1155,10 +1155,10 @@ namespace WM_SportQuantum
                                 OleDbDataAdapter adapter;
                                 adapter = dbZugriff.WettkampfTabelle("Mannschaften", "", out dataTable);
 
-                                var query = dataTable.Select("MannName = '" + resultJson.team.Replace("'", "''") + "'");
-                                if (query.Length > 0)
+                                var queryMannschaft = dataTable.Select("MannName = '" + resultJson.team.Replace("'", "''") + "'");
+                                if (queryMannschaft.Length > 0)
                                 {
-                                    iMannschaftID = Convert.ToInt32(query[0]["ID"]);
+                                    iMannschaftID = Convert.ToInt32(queryMannschaft[0]["ID"]);
                                 }
                                 else
                                 {
@@ -1170,10 +1170,10 @@ namespace WM_SportQuantum
 
                                     //neu selektieren, weil dann auch eine Id existiert.
                                     adapter = dbZugriff.WettkampfTabelle("Mannschaften", "", out dataTable);
-                                    var query2 = dataTable.Select("MannName = '" + resultJson.team.Replace("'", "''") + "'");
-                                    if (query2.Length > 0)
+                                    var queryMannschaftNeu = dataTable.Select("MannName = '" + resultJson.team.Replace("'", "''") + "'");
+                                    if (queryMannschaftNeu.Length > 0)
                                     {
-                                        iMannschaftID = Convert.ToInt32(query2[0]["ID"]);                                        
+                                        iMannschaftID = Convert.ToInt32(queryMannschaftNeu[0]["ID"]);                                        
                                     }
                                 }
                             
@@ -1359,15 +1359,15 @@ namespace WM_SportQuantum
 
             var queryRings = dtRingeTemp.AsEnumerable().Where(r => r.Field<string>("MeytonTargetID") == uidResult).ToList();
             var queryShots = dtSchussTemp.AsEnumerable().Where(r => r.Field<string>("MeytonTargetID") == uidResult).ToList();
-            var queryHits = dtGrafik_Scheibe.AsEnumerable().Where(r => r.Field<string>("ManuellerCode") == uidResult).ToList();
+            var queryScheiben = dtGrafik_Scheibe.AsEnumerable().Where(r => r.Field<string>("ManuellerCode") == uidResult).ToList();
 
             // Graphic hit rows are not counted, but any matching header, series or shot makes the
             // result true.
-            iUpdated = iUpdated + queryRings.Count + queryShots.Count + queryHits.Count;
+            iUpdated = iUpdated + queryRings.Count + queryShots.Count + queryScheiben.Count;
 
             // A header's hit rows are marked for deletion before the header itself. Null IDs on
             // either side compare as 0.
-            foreach (var delRow in queryHits)
+            foreach (var delRow in queryScheiben)
             {
                 //Alle Schüsse
                 var queryGrafikSchuss = dtGrafik_Schuss.AsEnumerable().Where(r => r.Field<int?>("ScheibenID").GetValueOrDefault() == delRow.Field<int?>("ID").GetValueOrDefault()).ToList();

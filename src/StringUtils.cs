@@ -101,13 +101,13 @@ namespace WM_SportQuantum
 		/// </summary>
 		public static string BetragGeschuetzt(double p_eingabe, int p_breite)
 		{
-			string text = "";
-			string text2 = DoubleToString(p_eingabe);
-			for (int i = 0; i < p_breite - text2.Length; i++)
+			string sterne = "";
+			string betrag = DoubleToString(p_eingabe);
+			for (int i = 0; i < p_breite - betrag.Length; i++)
 			{
-				text += "*";
+				sterne += "*";
 			}
-			return text + text2;
+			return sterne + betrag;
 		}
 
 		public static string BetragGeschuetzt(decimal p_eingabe, int p_breite)
@@ -242,28 +242,28 @@ namespace WM_SportQuantum
 		/// </summary>
 		public static string InWorten(double p_zahl, int p_breite)
 		{
-			long num = (long)Math.Floor(Math.Abs(p_zahl));
-			string text = num.ToString();
-			string text2 = "";
-			string[] array = new string[10] { "null", "eins", "zwei", "drei", "vier", "fünf", "sechs", "sieben", "acht", "neun" };
+			long ganzzahl = (long)Math.Floor(Math.Abs(p_zahl));
+			string ziffern = ganzzahl.ToString();
+			string worte = "";
+			string[] zahlwoerter = new string[10] { "null", "eins", "zwei", "drei", "vier", "fünf", "sechs", "sieben", "acht", "neun" };
 			if (p_zahl < 0.0)
 			{
-				text2 = "-minus";
+				worte = "-minus";
 			}
-			for (int i = 0; i < text.Length; i++)
+			for (int i = 0; i < ziffern.Length; i++)
 			{
-				string text3 = text.Substring(i, 1);
-				if (text3 != " ")
+				string ziffer = ziffern.Substring(i, 1);
+				if (ziffer != " ")
 				{
-					short num2 = Convert.ToInt16(text3);
-					text2 = text2 + "-" + array[num2];
+					short ziffernwert = Convert.ToInt16(ziffer);
+					worte = worte + "-" + zahlwoerter[ziffernwert];
 				}
 			}
-			for (int j = text2.Length; j < p_breite; j++)
+			for (int j = worte.Length; j < p_breite; j++)
 			{
-				text2 += "-";
+				worte += "-";
 			}
-			return text2;
+			return worte;
 		}
 
 		public static string InWorten(decimal p_zahl, int p_breite)
@@ -282,18 +282,18 @@ namespace WM_SportQuantum
 			{
 				return true;
 			}
-			int num = p_Eingabe.IndexOf("-");
-			if (num < 0)
+			int trenner = p_Eingabe.IndexOf("-");
+			if (trenner < 0)
 			{
 				return false;
 			}
-			string p_Eingabe2 = p_Eingabe.Substring(0, num).Trim();
-			string p_Eingabe3 = p_Eingabe.Substring(num + 1, p_Eingabe.Length - num - 1).Trim();
-			if (!IsIntGroesser0(p_Eingabe2) || p_Eingabe2.Trim().StartsWith("-") || p_Eingabe2.Trim().StartsWith("+"))
+			string von = p_Eingabe.Substring(0, trenner).Trim();
+			string bis = p_Eingabe.Substring(trenner + 1, p_Eingabe.Length - trenner - 1).Trim();
+			if (!IsIntGroesser0(von) || von.Trim().StartsWith("-") || von.Trim().StartsWith("+"))
 			{
 				return false;
 			}
-			if (!IsIntGroesser0(p_Eingabe3) || p_Eingabe3.Trim().StartsWith("-") || p_Eingabe3.Trim().StartsWith("+"))
+			if (!IsIntGroesser0(bis) || bis.Trim().StartsWith("-") || bis.Trim().StartsWith("+"))
 			{
 				return false;
 			}
@@ -306,12 +306,12 @@ namespace WM_SportQuantum
 		/// </summary>
 		public static string[] zerlegeText(string text, int zeilenlaenge)
 		{
-			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
+			System.Collections.ArrayList zeilen = new System.Collections.ArrayList();
 			if (!string.IsNullOrEmpty(text))
 			{
 				if (text.Length <= zeilenlaenge)
 				{
-					arrayList.Add(text);
+					zeilen.Add(text);
 				}
 				else
 				{
@@ -319,23 +319,23 @@ namespace WM_SportQuantum
 					{
 						// The take is one character longer than zeilenlaenge, so a space sitting
 						// exactly after a full line still counts as a break point.
-						string text2 = text.Substring(0, zeilenlaenge + 1);
-						int num = text2.LastIndexOf(" ");
-						if (num < 0)
+						string stueck = text.Substring(0, zeilenlaenge + 1);
+						int leerzeichen = stueck.LastIndexOf(" ");
+						if (leerzeichen < 0)
 						{
 							// If a chunk has no space, the whole remaining text becomes one line,
 							// even if it is longer than zeilenlaenge.
-							arrayList.Add(text);
-							return (string[])arrayList.ToArray(typeof(string));
+							zeilen.Add(text);
+							return (string[])zeilen.ToArray(typeof(string));
 						}
-						arrayList.Add(text2.Substring(0, num));
-						text = text.Substring(num, text.Length - num).Trim();
+						zeilen.Add(stueck.Substring(0, leerzeichen));
+						text = text.Substring(leerzeichen, text.Length - leerzeichen).Trim();
 					}
 					while (text.Length > zeilenlaenge);
-					arrayList.Add(text);
+					zeilen.Add(text);
 				}
 			}
-			return (string[])arrayList.ToArray(typeof(string));
+			return (string[])zeilen.ToArray(typeof(string));
 		}
 
 		public static string DateToMonatsnamen(DateTime d)
@@ -386,9 +386,9 @@ namespace WM_SportQuantum
 		public static string NumericString(this string ss, string sFormat = "{0:#,##0.00}")
 		{
 			string result = string.Empty;
-			if (double.TryParse(ss, out var result2))
+			if (double.TryParse(ss, out var zahl))
 			{
-				result = string.Format(System.Globalization.CultureInfo.CurrentCulture.NumberFormat, sFormat, result2);
+				result = string.Format(System.Globalization.CultureInfo.CurrentCulture.NumberFormat, sFormat, zahl);
 			}
 			else
 			{
@@ -448,17 +448,17 @@ namespace WM_SportQuantum
 		public static string NumericStringMitLeer(this string ss, string sFormat = "{0:#,##0.00}")
 		{
 			string result = string.Empty;
-			if (double.TryParse(ss, out var result2))
+			if (double.TryParse(ss, out var zahl))
 			{
-				result = string.Format(System.Globalization.CultureInfo.CurrentCulture.NumberFormat, sFormat, result2);
+				result = string.Format(System.Globalization.CultureInfo.CurrentCulture.NumberFormat, sFormat, zahl);
 			}
 			else
 			{
 				result = ss;
 			}
-			// Zero shows as an empty string. Unparsable input also leaves result2 at 0, so it
+			// Zero shows as an empty string. Unparsable input also leaves zahl at 0, so it
 			// comes back empty too, not echoed.
-			if (result2 == 0.0)
+			if (zahl == 0.0)
 			{
 				result = "";
 			}
@@ -497,8 +497,7 @@ namespace WM_SportQuantum
 			{
 				return Convert.ToDecimal(ss);
 			}
-			decimal result = default(decimal);
-			return result;
+			return 0m;
 		}
 
 		public static long? NumericLong(this string ss)
@@ -526,12 +525,12 @@ namespace WM_SportQuantum
 			}
 			if (ss.IsNumeric())
 			{
-				int num = Convert.ToInt32(ss);
-				if (num <= 0)
+				int wert = Convert.ToInt32(ss);
+				if (wert <= 0)
 				{
 					return null;
 				}
-				return num;
+				return wert;
 			}
 			return null;
 		}
@@ -544,12 +543,12 @@ namespace WM_SportQuantum
 			}
 			if (ss.IsNumeric())
 			{
-				int num = Convert.ToInt32(ss);
-				if (num <= 0)
+				int wert = Convert.ToInt32(ss);
+				if (wert <= 0)
 				{
 					return null;
 				}
-				return num;
+				return wert;
 			}
 			return null;
 		}

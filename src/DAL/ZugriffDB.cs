@@ -328,8 +328,8 @@ namespace WM_SportQuantum.DAL
 			// This reads the Wettkampf table before Connect is called. The data adapter opens and
 			// closes the connection itself when it finds it closed. Only the first row's
 			// SortedKombi setting is used.
-			OleDbDataAdapter adapter1 = new OleDbDataAdapter("Select * from Wettkampf", this._connect);
-			adapter1.Fill(cmdIndexOrderSetting);
+			OleDbDataAdapter wettkampfAdapter = new OleDbDataAdapter("Select * from Wettkampf", this._connect);
+			wettkampfAdapter.Fill(cmdIndexOrderSetting);
 			// When Wettkampf has no rows, order stays empty and the disciplines come back in
 			// whatever order the database returns them.
 			if (cmdIndexOrderSetting.Rows.Count > 0)
@@ -380,8 +380,8 @@ namespace WM_SportQuantum.DAL
             wmKombinationSql = wmKombinationSql + " WHERE (Kombination_SQ.Export) = True " + order;
             Connect();
             DataSet wmKombinationResult = new DataSet();
-            var adapter0 = new OleDbDataAdapter(wmKombinationSql, this._connect);
-            adapter0.Fill(wmKombinationResult, "wmKombination");
+            var wmKombinationAdapter = new OleDbDataAdapter(wmKombinationSql, this._connect);
+            wmKombinationAdapter.Fill(wmKombinationResult, "wmKombination");
             Disconnect();
 
             DataTable wmKombinationTable = wmKombinationResult.Tables["wmKombination"];
@@ -502,8 +502,8 @@ namespace WM_SportQuantum.DAL
 			wmKombinationSql = wmKombinationSql + " FROM (Kombination_Name LEFT JOIN MeldeDisziplin ON Kombination_Name.SPOID = MeldeDisziplin.ID) LEFT JOIN Kombination_SQ ON Kombination_Name.ID = Kombination_SQ.KombiID ";
 			Connect();
             DataSet wmKombinationResult = new DataSet();
-			var adapter0 = new OleDbDataAdapter(wmKombinationSql, this._connect);
-			adapter0.Fill(wmKombinationResult, "wmKombination");
+			var wmKombinationAdapter = new OleDbDataAdapter(wmKombinationSql, this._connect);
+			wmKombinationAdapter.Fill(wmKombinationResult, "wmKombination");
 			Disconnect();
 
 			DataTable wmKombinationTable = wmKombinationResult.Tables["wmKombination"];
