@@ -206,8 +206,7 @@ namespace WM_SportQuantum
             }
             else
             {                      
-                DataRow empty = dtSchuetzen.NewRow();                
-                return empty;
+                return dtSchuetzen.NewRow();
             }           
         }
 
@@ -440,7 +439,7 @@ namespace WM_SportQuantum
                         foreach (Hit gHit in resultJson.hits)
                         {
                             decRinge += Convert.ToDecimal(gHit.decimalscore);
-                            decRingeo += Convert.ToDecimal(gHit.ringscore);
+                            decRingeo += gHit.ringscore;
                         }
 
                         rowGrafikScheibe["Ringem"] = decRinge;
@@ -618,11 +617,11 @@ namespace WM_SportQuantum
                                     {
                                         if (!blnNeuerRingWert)
                                         {
-                                            double dblRingZentel = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            double dblRingZentel = Math.Round(schuss.decimalscore, 1);
 
                                             schussSerie.Ergebnis = schussSerie.Ergebnis + dblRingZentel;
                                             dblRingWert = dblRingWert + dblRingZentel;
-                                            dblZusatzRingWert = System.Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            dblZusatzRingWert = Math.Round(schuss.decimalscore, 1);
                                         }
                                         else
                                         {
@@ -643,7 +642,7 @@ namespace WM_SportQuantum
                                             // again after the subtraction so the comparison with
                                             // 0.5 sees clean tenths.
                                             double dblxZehntel = 0;
-                                            double dblRingRund = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            double dblRingRund = Math.Round(schuss.decimalscore, 1);
                                             double dblRingVorkomma = Math.Floor(dblRingRund);
                                             double dblRingNachzehntel = Math.Round(dblRingRund - dblRingVorkomma, 1);
 
@@ -680,13 +679,13 @@ namespace WM_SportQuantum
                                             // Ring0xZehntel counts only the tenth digit, as whole
                                             // points: 9.7 gives 7 and 10.0 gives 0. The sequence
                                             // string still shows the full 9.7.
-                                            double dblRingRund = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            double dblRingRund = Math.Round(schuss.decimalscore, 1);
                                             double dblRingVorkomma = Math.Floor(dblRingRund);
 
-                                            double dblRingNachzehntel = Math.Round(dblRingRund - Convert.ToInt16(dblRingVorkomma), 1);
+                                            double dblRingNachzehntel = Math.Round(dblRingRund - dblRingVorkomma, 1);
                                             schussSerie.Ergebnis = schussSerie.Ergebnis + (dblRingNachzehntel * 10);
                                             dblRingWert = dblRingWert + (dblRingNachzehntel * 10);
-                                            dblZusatzRingWert = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            dblZusatzRingWert = Math.Round(schuss.decimalscore, 1);
                                         }
                                         else
                                         {
@@ -704,13 +703,13 @@ namespace WM_SportQuantum
                                             // RingXXZehntel adds the whole rings plus the tenth
                                             // digit as points: 9.7 gives 9 + 7 = 16, and 10.4
                                             // gives 14.
-                                            double dblRingRund = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            double dblRingRund = Math.Round(schuss.decimalscore, 1);
                                             double dblRingVorkomma = Math.Floor(dblRingRund);
 
                                             double dblRingNachzehntel = Math.Round(dblRingRund - dblRingVorkomma, 1);
                                             schussSerie.Ergebnis = schussSerie.Ergebnis + dblRingVorkomma + (dblRingNachzehntel * 10);
                                             dblRingWert = dblRingWert + dblRingVorkomma + (dblRingNachzehntel * 10);
-                                            dblZusatzRingWert = Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                            dblZusatzRingWert = Math.Round(schuss.decimalscore, 1);
                                         }
                                         else
                                         {
@@ -890,10 +889,9 @@ namespace WM_SportQuantum
                                         schussTeiler.Ring = schuss.ringscore;
                                         // Here x and y are stored unscaled, rounded to two
                                         // decimals, unlike the ×100 values in the graphic rows.
-                                        schussTeiler.x = Math.Round(Convert.ToDouble(schuss.x), 2);
-                                        schussTeiler.y = Math.Round(Convert.ToDouble(schuss.y), 2);
-                                        String s = "";
-                                        schussTeiler.SchussXY = s;
+                                        schussTeiler.x = Math.Round(schuss.x, 2);
+                                        schussTeiler.y = Math.Round(schuss.y, 2);
+                                        schussTeiler.SchussXY = "";
                                         // Every shot record carries the time of the first hit.
                                         schussTeiler.Datum = resultJson.hits[0].datetime;
 
@@ -962,7 +960,7 @@ namespace WM_SportQuantum
 
                                     if (Convert.ToInt16(rowDisziplin["Ringzentel"]) != 0)
                                     {
-                                        dblRingWert = dblRingWert + Math.Round(Convert.ToDouble(schuss.decimalscore), 1);
+                                        dblRingWert = dblRingWert + Math.Round(schuss.decimalscore, 1);
                                     }
                                     
                                     // Keeps the smallest divider of the series, so 45.3, 12.8 and
@@ -1182,18 +1180,18 @@ namespace WM_SportQuantum
                         if (!string.IsNullOrEmpty(resultJson.birthday))
                         {
                             //Klasse anhand des Geburtsdatums ermitteln
-                            int iGebYear = StringUtils.NumericIntegerID(resultJson.birthday.Split(Convert.ToChar("-"))[0]);
+                            int iGebYear = StringUtils.NumericIntegerID(resultJson.birthday.Split('-')[0]);
                             // The birthday is expected as year-month-day separated by "-". Fewer
                             // than three parts, or an impossible date, throws.
-                            int iGebMonth = StringUtils.NumericIntegerID(resultJson.birthday.Split(Convert.ToChar("-"))[1]);
-                            int iGebDay = StringUtils.NumericIntegerID(resultJson.birthday.Split(Convert.ToChar("-"))[2]);
+                            int iGebMonth = StringUtils.NumericIntegerID(resultJson.birthday.Split('-')[1]);
+                            int iGebDay = StringUtils.NumericIntegerID(resultJson.birthday.Split('-')[2]);
 
                             dtGebDatum = new DateTime(iGebYear, iGebMonth, iGebDay);
 
                             DataTable dtWettkampf;                            
                             dbZugriff.WettkampfTabelle("Wettkampf", "", out dtWettkampf);
                             // RefDatum of the first Wettkampf row is the reference date for age.
-                            DateTime refDatum = Convert.ToDateTime(dtWettkampf.Rows[0]["RefDatum"]); ;
+                            DateTime refDatum = Convert.ToDateTime(dtWettkampf.Rows[0]["RefDatum"]);
 
                             // The computed class is replaced when ageGroupName matches a Klasse
                             // exactly. Only such a match sets Auflage, because ErmittleKlassenID
