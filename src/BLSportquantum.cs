@@ -597,7 +597,7 @@ namespace WM_SportQuantum
                                         // result.
                                         if (!blnNeuerRingWert)
                                         {
-                                            //DICipline wird in Ringe gezählt
+                                            //Disziplin wird in Ringen gezählt
                                             schussSerie.Ergebnis = schussSerie.Ergebnis + schuss.ringscore;
                                             dblRingWert = dblRingWert + schuss.ringscore;
                                             dblZusatzRingWert = schuss.ringscore;
@@ -837,7 +837,7 @@ namespace WM_SportQuantum
                             {
                                 //'Teilerdisziplin
                                 //'Benötigte Daten
-                                ///'bMaxWert,dblMaxWert
+                                //'bMaxWert,dblMaxWert
 
                                 double dblMaxWert = 9999;
                                 // With bMaxWert set, only dividers strictly below dblMaxWert are

@@ -13,7 +13,7 @@ namespace WM_SportQuantum.DAL
 
         public String location { set; get; }
 
-        //竞赛信息标签
+        // MeytonKZ of the Wettkampf table, or else the label taken from the file name
         public String competitionlabel { set; get; }
     }
 }
