@@ -528,8 +528,7 @@ namespace WM_SportQuantum
                                     schuss.Ring = hit.ringscore;
                                     schuss.x = Math.Round(Convert.ToDouble(hit.x), 2);
                                     schuss.y = Math.Round(Convert.ToDouble(hit.y), 2);
-                                    string SchussXY = "";
-                                    schuss.SchussXY = SchussXY;
+                                    schuss.SchussXY = "";
                                     schuss.Datum = hit.datetime;                                    
                                     DataAccess.SaveTeiler(daSchuss, dtSchuss, schuss);
                                 }
@@ -613,8 +612,7 @@ namespace WM_SportQuantum
                                     // 8.5 + 35.2 = 43.7.
                                     schuss.Ergebnis = (diszMaxWertDSB - schuss.DSBRinge) + schuss.DSBTeiler;
 
-                                    string SchussXY = "";
-                                    schuss.SchussXY = SchussXY;
+                                    schuss.SchussXY = "";
 
                                     if (schuss.Ergebnis <= diszMaxResult)
                                     {
@@ -648,8 +646,7 @@ namespace WM_SportQuantum
                                 double diszMaxWertDSB = Convert.ToDouble(disziplin["dblMaxSerieDSB"]);
                                 schuss.Ergebnis = (diszMaxWertDSB - schuss.DSBRinge) + schuss.DSBTeiler;
 
-                                string SchussXY = "";
-                                schuss.SchussXY = SchussXY;
+                                schuss.SchussXY = "";
 
                                 // bleibt im Prinzip im Wettkampfergebnis erhalten und kann weggewertet werden
                                 DataAccess.SaveTeiler(daSchuss, dtSchuss, schuss);
@@ -763,12 +760,12 @@ namespace WM_SportQuantum
 
                             gebDatum = new DateTime(jahr, monat, tag);
 
-                            DataTable wettkamp;
-                            OleDbDataAdapter da = dbZugriff.WettkampfTabelle("Wettkampf", "", out wettkamp);
+                            DataTable wettkampf;
+                            OleDbDataAdapter da = dbZugriff.WettkampfTabelle("Wettkampf", "", out wettkampf);
 
                             // Age classes are computed against the competition's reference date,
                             // which is read from the first Wettkampf row.
-                            DateTime refDatum = Convert.ToDateTime(wettkamp.Rows[0]["RefDatum"]);
+                            DateTime refDatum = Convert.ToDateTime(wettkampf.Rows[0]["RefDatum"]);
 
                             klassenId = ErmittleKlassenID(gebDatum, result.gender, refDatum);
 
